@@ -106,9 +106,8 @@ namespace CustomDropshipMusic
         [HarmonyPostfix]
         private static void StartPostfix(ItemDropship __instance)
         {
-            AudioSource[] all = __instance.GetComponentsInChildren<AudioSource>(true);
             List<AudioSource> theirs = new List<AudioSource>();
-            foreach (AudioSource src in all)
+            foreach (AudioSource src in __instance.GetComponentsInChildren<AudioSource>(true))
             {
                 Plugin.Log.LogDebug("Dropship AudioSource: " + src.gameObject.name + " clip=" + (src.clip != null ? src.clip.name : "null"));
                 theirs.Add(src);
@@ -133,8 +132,7 @@ namespace CustomDropshipMusic
         private static void Swap(ItemDropship ship)
         {
             if (Plugin.CustomClip == null) { return; }
-            AudioSource[] sources;
-            if (!Sources.TryGetValue(ship, out sources)) {
+            if (!Sources.TryGetValue(ship, out AudioSource[] sources)) {
                 return;
             }
             foreach (AudioSource src in sources)
